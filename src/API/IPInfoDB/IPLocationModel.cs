@@ -3,6 +3,7 @@ using System.Linq;
 using System.Text;
 using System.ComponentModel;
 using System.Net;
+using System.Web;
 using System.Xml.Linq;
 using System.Device.Location;
 using System.Globalization;
